@@ -1,0 +1,7 @@
+public class CityButton : MarkableWidget
+{
+	void Update()
+	{
+		SetMarkerActive(Singleton<GameManager>.self.IsNextCityCoinsSpawnTime());
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace AssemblyCSharp
+{
+	public class EmptyClass
+	{
+		public EmptyClass ()
+		{
+		}
+
+	}
+}

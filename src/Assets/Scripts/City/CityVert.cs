@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class CityVert : MonoBehaviour
+{
+	public CityVert[] neighbours;
+	
+	public void init(){
+		neighbours = new CityVert[4];
+	}
+
+	public void setNeigbour(Direction dir, CityVert vert){
+		int d = (int)dir; 
+
+		neighbours[d] = vert;
+	}
+
+	public bool hasNeighbour(Direction dir){
+		return neighbours[(int)dir] != null;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DestroyAfterDuration : MonoBehaviour {
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class LocalModeInitializer : Singleton<LocalModeInitializer>
+{
+    public static void InitializeScene()
+    {
+        SoundManager.PlayGameplayMusic();
+
+        ARAnchorManager.SetScaleFactor(Singleton<ARAnchorManager>.self.lengthToScaleFactor);
+
+        var initialPosition = new Vector3(0.0f, 0.0f, 0.0f) * Random.Range(2.0f, 5.0f);
+
+        Singleton<GameManager>.self.InitializeLevelAtPosition(initialPosition, ARAnchorManager.GetAnchorScale(string.Empty));
+    }
+}

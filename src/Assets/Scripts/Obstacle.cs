@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Obstacle : MonoBehaviour
+{
+    public virtual void Hide()
+    {
+        Destroy(gameObject);
+    }
+}
