@@ -3,7 +3,6 @@ using System.Collections;
 namespace BRARIVEL
 {
 	using UnityEngine;
-	using Lean.Localization;
 	using CodeStage.AntiCheat.ObscuredTypes;
 
 	public abstract class Plane : PurchaseableItem

@@ -2,11 +2,9 @@ using UnityEngine;
 
 public class DestroyAfterDuration : MonoBehaviour {
 
+	public float duration = 2f;
+
 	void Start () {
-		
-	}
-	
-	void Update () {
-		
+		Destroy (gameObject, duration);
 	}
 }

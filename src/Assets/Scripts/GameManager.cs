@@ -1145,7 +1145,7 @@ public class GameManager : Singleton<GameManager>
         LocalModeCamera.Deactivate ();
     }
 
-    public void InitializeGameplay (bool showcaseMode, bool localMode)
+    public void InitializeGameplay (bool showcaseMode = false, bool localMode = false)
     {
         useShowcaseMode = showcaseMode;
         mode = localMode ? GameMode.Local : GameMode.AR;
@@ -1380,6 +1380,7 @@ public class GameManager : Singleton<GameManager>
         // powrot po zapauzowaniu
         if (!startScene.gameObject.activeInHierarchy && hasFocus && !AdsManager.self.IsOccupied () && !ScreenshotManager.isTakingScreenshot && !IAPManager.busy)
         {
+            GameplayUI.self.pausePanel.gameObject.SetActive (true);
         }
     }
 

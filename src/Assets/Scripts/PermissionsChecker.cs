@@ -73,6 +73,7 @@ public class PermissionsChecker : MonoBehaviour
                 {
                     OnPermissionCheckFinished(true);
                 }
+                yield break;
             }
             time = Mathf.MoveTowards(time, timeout, Time.unscaledDeltaTime);
             yield return null;
@@ -86,9 +87,7 @@ public class PermissionsChecker : MonoBehaviour
 
     public void StartPermissionRequest(System.Action<bool> OnPermissionCheckFinished)
     {
-        if(OnPermissionCheckFinished != null)
-        {
-            OnPermissionCheckFinished(false);
-        }
+        Application.RequestUserAuthorization(UserAuthorization.WebCam);
+        StartCoroutine(WaitForPermission(timeout, OnPermissionCheckFinished));
     }
 }

@@ -1,7 +1,5 @@
 using System.Collections;
 using System;
-using Fabric.Answers;
-using Lean.Localization;
 using UnityEngine;
 using BRARIVEL;
 

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class TutorialPlaneNavigation : MonoBehaviour
+{
+	private bool ignoreTap;
+
+	void OnEnable()
+	{
+		// the tap that opened the tutorial does not close it
+		ignoreTap = Input.GetMouseButtonDown(0);
+	}
+
+	void Update()
+	{
+		if (Input.GetMouseButtonDown(0) && !ignoreTap)
+		{
+			PrefsManager.tutorialNavigationSeen = true;
+			gameObject.SetActive(false);
+		}
+
+		ignoreTap = false;
+	}
+}
