@@ -6,6 +6,13 @@ public class TutorialPlaneNavigation : MonoBehaviour
 
 	void OnEnable()
 	{
+		// GameManager opens it on every start of level 1: once closed, it stays closed
+		if (PrefsManager.tutorialNavigationSeen)
+		{
+			gameObject.SetActive(false);
+			return;
+		}
+
 		// the tap that opened the tutorial does not close it
 		ignoreTap = Input.GetMouseButtonDown(0);
 	}
