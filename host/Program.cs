@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 namespace Host;
 
 // The Unity player's part: registers the scenes, loads the first one and feeds it typed commands.
-// usage: arcade-plane [SCENE] [--tier 1|2|3] [--deny-camera] [--seed N]   (commands on stdin, one a line)
+// usage: arcade-plane [SCENE] [--tier 1|2|3] [--deny-camera] [--camera-answer-delay S] [--seed N]   (commands on stdin, one a line)
 public static class Program
 {
     public static int Main(string[] args)
@@ -29,13 +29,17 @@ public static class Program
             {
                 Application.grantCameraOnRequest = false;
             }
+            else if (args[i] == "--camera-answer-delay" && i + 1 < args.Length)
+            {
+                Application.cameraAnswerDelay = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture);
+            }
             else if (Array.IndexOf(Scenes.Names, args[i]) >= 0)
             {
                 scene = args[i];
             }
             else
             {
-                Console.Error.WriteLine("usage: arcade-plane [" + string.Join("|", Scenes.Names) + "] [--tier 1|2|3] [--deny-camera] [--seed N]");
+                Console.Error.WriteLine("usage: arcade-plane [" + string.Join("|", Scenes.Names) + "] [--tier 1|2|3] [--deny-camera] [--camera-answer-delay S] [--seed N]");
                 return 2;
             }
         }

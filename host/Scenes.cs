@@ -173,7 +173,7 @@ public static class Scenes
         var shopPopupAnchor = Go("ShopPopupAnchor", scenery.transform, 0f, 0.22f, 0f).transform;
         var terrain = Go("Terrain", scenery.transform);
         Box(terrain, new Vector3(0f, -0.05f, 0f), new Vector3(4f, 0.1f, 4f));
-        Add<MeshRenderer>(terrain);
+        Add<MeshRenderer>(terrain, r => r.material = Paint("terrain"));
         Add<LowTierMaterialSwapper>(terrain, l => l.lowTierMaterials = new[] { Paint("terrain-low") });
         Add<MstMeshVertexColorsChange>(terrain, m => m.meshColors = new List<Color> { new Color(0.4f, 0.7f, 0.3f), new Color(0.5f, 0.4f, 0.3f), Color.white });
         var startScene = Add<StartScene>(scenery, s => s.cityLocations = new[] { cityMain, citySide });
@@ -185,7 +185,7 @@ public static class Scenes
         Add<ScreenEffectsTierManager>(mainCamera.gameObject);
 
         var sun = Go("DirectionalLight");
-        Add<Light>(sun);
+        Add<Light>(sun, l => l.shadows = LightShadows.Soft);
         Add<LowTierLightSettings>(sun);
         Add<RotationFreezer>(sun, r => r.rotation = new Vector3(50f, -30f, 0f));
         var arLight = Go("ARLight", null, 0f, 0f, 0f, false);

@@ -20,8 +20,10 @@ namespace UnityEngine
     {
         static string s_DataPath;
         internal static bool s_CameraGranted;
+        static double s_CameraAnswerTime;
 
         public static bool grantCameraOnRequest = true;
+        public static float cameraAnswerDelay = 0f;   // seconds the player takes to answer the camera dialog
         public static int targetFrameRate { get; set; } = -1;
 
         public static string persistentDataPath
@@ -45,12 +47,30 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Engine.Print("OpenURL: " + url); }
 
-        public static bool HasUserAuthorization(UserAuthorization mode) { return mode == UserAuthorization.WebCam && s_CameraGranted; }
+        // The device remembers (beside the app's data) that the app asked for the camera; from then on the camera is
+        // allowed unless the player denies it (grantCameraOnRequest false: refused when asked, or switched off in Settings).
+        public static bool HasUserAuthorization(UserAuthorization mode)
+        {
+            if (mode != UserAuthorization.WebCam || !grantCameraOnRequest) return false;
+            if (s_CameraGranted) return Time.s_Time >= s_CameraAnswerTime;
+            return File.Exists(CameraAskedFile);
+        }
 
-        // The device answers at once: the camera is granted if grantCameraOnRequest says so.
+        static string CameraAskedFile { get { return Path.Combine(persistentDataPath, "device-camera-asked"); } }
+
+        // The player answers the device's dialog after cameraAnswerDelay seconds: the camera is granted if grantCameraOnRequest says so.
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
-            if (mode == UserAuthorization.WebCam && grantCameraOnRequest) s_CameraGranted = true;
+            if (mode == UserAuthorization.WebCam && grantCameraOnRequest && !s_CameraGranted && !HasUserAuthorization(mode))
+            {
+                s_CameraGranted = true;
+                s_CameraAnswerTime = Time.s_Time + cameraAnswerDelay;
+            }
+            if (mode == UserAuthorization.WebCam)
+            {
+                Directory.CreateDirectory(persistentDataPath);
+                File.WriteAllText(CameraAskedFile, "");
+            }
             AsyncOperation op = new AsyncOperation();
             op.m_Progress = 1f;
             op.m_Done = true;
