@@ -116,6 +116,7 @@ public class ScreenshotManager : Singleton<ScreenshotManager>
     {
         isTakingScreenshot = true;
         shutter.color = new Color(1f, 1f, 1f, 0f);
+        UpdateRenderers();
         DisableRenderers();
         canvas.gameObject.SetActive(true);
 

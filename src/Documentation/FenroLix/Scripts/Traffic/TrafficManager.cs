@@ -111,5 +111,16 @@ public class TrafficManager : Singleton<TrafficManager>
 
 		vehicles.Clear();
 		activeVehicles = 0;
+
+		// a destroyed vehicle never leaves its intersection (no trigger exit, as in Unity), which would hold every
+		// later vehicle there: the intersections start afresh
+		foreach (TrafficVertex vertex in vertices)
+		{
+			if (vertex == null)
+				continue;
+
+			DestroyImmediate(vertex.GetComponent<TrafficIntersection>());
+			vertex.gameObject.AddComponent<TrafficIntersection>();
+		}
 	}
 }
