@@ -399,6 +399,7 @@ public static class Scenes
         var wavePivot = Go("WaveFinishedPivot", nextLevelPivot).transform;
         var model = Go("Model", wavePivot);
         Ball(model, 0.03f);
+        Add<MeshRenderer>(model, r => r.material = Paint(name + "-paint"));   // the shop darkens a locked plane's materials
         var spinner = Go(heli ? "Rotor" : "Propeller", model.transform, 0f, heli ? 0.02f : 0f, heli ? 0f : 0.03f);
         Add<AnimationRotate>(spinner, a => { a.vector = heli ? new Vector3(0f, 1200f, 0f) : new Vector3(0f, 0f, 900f); a.randomRotationInStartScene = true; });
         Add<ParticleSystem>(Go("Exhaust", model.transform, 0f, 0f, -0.03f));
@@ -530,7 +531,7 @@ public static class Scenes
             m.totalStarsWidget = Widget<TotalStarsWidget>("TotalStars", root, "0", false, w => w.valueText = w.GetComponent<Text>());
             m.settingsButton = Widget<SlideableWidget>("SettingsButton", root, "SETTINGS");
             m.playButton = Widget<SlideableWidget>("PlayButton", root, "PLAY");
-            m.shopButton = Widget<ShopButton>("ShopButton", root, "SHOP", false, w => w.marker = Ui("ShopMarker", w.transform, false));
+            m.shopButton = Widget<ShopButton>("ShopButton", root, "SHOP", false, w => w.marker = Label(Ui("ShopMarker", w.transform, false), "NEW").gameObject);
             m.logo = logo;
             m.noCameraPermission = noCamera;
             m.gameModeChooser = Add<GameModeChooserWindow>(chooser);
@@ -560,7 +561,7 @@ public static class Scenes
             s.planeLockedMaterial = Paint("plane-locked");
             s.buyButton = Widget<ShopPlaneBuyButton>("BuyButton", root, null, false, b =>
             {
-                b.lockedMarker = Ui("LockedMarker", b.transform, false);
+                b.lockedMarker = Label(Ui("LockedMarker", b.transform, false), "LOCKED").gameObject;
                 b.stateLockedObject = Ui("BuyState", b.transform, false);
                 Label("BuyLabel", b.stateLockedObject.transform, "BUY");
                 b.costText = Label("PlaneCost", b.stateLockedObject.transform, "");
@@ -689,8 +690,8 @@ public static class Scenes
             g.settingsPanel = Add<SettingsPanel>(panel.gameObject, s =>
             {
                 s.restorePurchasesButton = Label("RestorePurchasesButton", panel, "RESTORE PURCHASES").gameObject;
-                s.sfxButtonX = Ui("SfxOffMark", Label("SfxButton", panel, "SOUND").transform, false);
-                s.musicButtonX = Ui("MusicOffMark", Label("MusicButton", panel, "MUSIC").transform, false);
+                s.sfxButtonX = Label(Ui("SfxOffMark", Label("SfxButton", panel, "SOUND").transform, false), "X").gameObject;
+                s.musicButtonX = Label(Ui("MusicOffMark", Label("MusicButton", panel, "MUSIC").transform, false), "X").gameObject;
                 s.levelSelectorWidget = Ui("LevelSelector", panel);
                 s.selectedLevelText = Label("SelectedLevel", s.levelSelectorWidget.transform, "LvL 1");
             });
