@@ -68,7 +68,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         }
     }
 
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt
     {
         int cryptoKey, hiddenValue;
 
@@ -80,16 +80,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator int(ObscuredInt value) { return value.GetDecrypted(); }
         public static ObscuredInt operator ++(ObscuredInt value) { return new ObscuredInt(value.GetDecrypted() + 1); }
         public static ObscuredInt operator --(ObscuredInt value) { return new ObscuredInt(value.GetDecrypted() - 1); }
-        public static bool operator ==(ObscuredInt a, ObscuredInt b) { return a.GetDecrypted() == b.GetDecrypted(); }
-        public static bool operator !=(ObscuredInt a, ObscuredInt b) { return a.GetDecrypted() != b.GetDecrypted(); }
-
-        public bool Equals(ObscuredInt other) { return GetDecrypted() == other.GetDecrypted(); }
-        public override bool Equals(object obj) { return obj is ObscuredInt o && Equals(o); }
-        public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
         public override string ToString() { return GetDecrypted().ToString(); }
     }
 
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>
+    public struct ObscuredFloat
     {
         int cryptoKey, hiddenBits;
 
@@ -99,16 +93,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
         public static implicit operator float(ObscuredFloat value) { return value.GetDecrypted(); }
-        public static bool operator ==(ObscuredFloat a, ObscuredFloat b) { return a.GetDecrypted() == b.GetDecrypted(); }
-        public static bool operator !=(ObscuredFloat a, ObscuredFloat b) { return a.GetDecrypted() != b.GetDecrypted(); }
-
-        public bool Equals(ObscuredFloat other) { return GetDecrypted().Equals(other.GetDecrypted()); }
-        public override bool Equals(object obj) { return obj is ObscuredFloat o && Equals(o); }
-        public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
         public override string ToString() { return GetDecrypted().ToString(); }
     }
 
-    public struct ObscuredBool : IEquatable<ObscuredBool>
+    public struct ObscuredBool
     {
         int cryptoKey, hiddenValue;
 
@@ -118,12 +106,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredBool(bool value) { return new ObscuredBool(value); }
         public static implicit operator bool(ObscuredBool value) { return value.GetDecrypted(); }
-        public static bool operator ==(ObscuredBool a, ObscuredBool b) { return a.GetDecrypted() == b.GetDecrypted(); }
-        public static bool operator !=(ObscuredBool a, ObscuredBool b) { return a.GetDecrypted() != b.GetDecrypted(); }
-
-        public bool Equals(ObscuredBool other) { return GetDecrypted() == other.GetDecrypted(); }
-        public override bool Equals(object obj) { return obj is ObscuredBool o && Equals(o); }
-        public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
         public override string ToString() { return GetDecrypted().ToString(); }
     }
 }
