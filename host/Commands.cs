@@ -33,7 +33,6 @@ public static class Commands
             switch (command)
             {
                 case "click": Click(argument); break;
-                case "open": Open(argument); break;
                 case "tap": Tap(argument); break;
                 case "down": Input.SetMouse(Centre, true); break;
                 case "up": Input.SetMouse(Centre, false); break;
@@ -127,22 +126,8 @@ public static class Commands
         return inactive;
     }
 
-    // open NAME: a button wired to activating that object (the pause button opens the PausePanel)
-    static void Open(string name)
-    {
-        var go = Engine.SceneObjects(true).FirstOrDefault(o => o.name == name);
-
-        if (go == null)
-        {
-            Print("unknown object: " + name);
-            return;
-        }
-
-        go.SetActive(true);
-        Frame();
-    }
-
-    // tap X Y, or tap NAME (the first active object of that name): a touch for one frame, released the next
+    // tap X Y, or tap NAME (the first active object of that name): a touch for one frame, released the next;
+    // on UI, the release presses the button the object is in
     static void Tap(string argument)
     {
         string[] words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -165,11 +150,16 @@ public static class Commands
         // a UI object: the touch lands on it, so the pointer is over UI
         if (go.transform is RectTransform)
         {
+            Action onClick = null;
+
+            for (Transform t = go.transform; t != null && onClick == null; t = t.parent)
+                Scenes.Buttons.TryGetValue(t.gameObject, out onClick);
+
             EventSystem.pointerOverUI = true;
 
             try
             {
-                Touch(Centre);
+                Touch(Centre, onClick);
             }
             finally
             {
@@ -187,11 +177,12 @@ public static class Commands
             Touch(new Vector3(point.x, point.y, 0f));
     }
 
-    static void Touch(Vector3 point)
+    static void Touch(Vector3 point, Action released = null)
     {
         Input.SetMouse(point, true);
         Frame();
         Input.SetMouse(point, false);
+        released?.Invoke();
         Frame();
     }
 

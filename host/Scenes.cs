@@ -16,6 +16,9 @@ public static class Scenes
 {
     public static readonly string[] Names = { "Loading", "ARPlane", "ARTest" };
 
+    // In the Unity scenes each button's onClick calls its handler; `tap NAME` presses a button through this map.
+    public static readonly Dictionary<GameObject, Action> Buttons = new Dictionary<GameObject, Action>();
+
     // The level's tuning (CircularLevelGenerator): obstacles ~0.3 high, stars at 0.2-0.28 between them and the plane
     // circling at ~0.45, so that a 0.3 s hold dives it through the stars' band and a hold of ~0.5 s or more crashes it.
     const float ScalePerUnit = 0.3f;
@@ -70,6 +73,8 @@ public static class Scenes
         Engine.Prefab(component.gameObject);
         return component;
     }
+
+    static void OnClick(Component button, Action handler) { Buttons[button.gameObject] = handler; }
 
     static Text Label(GameObject go, string text) { return Add<Text>(go, t => t.text = text); }
 
@@ -270,13 +275,15 @@ public static class Scenes
         menu.planeShop.populationPopupAnchor = shopPopupAnchor;
         var gameplay = BuildGameplayUI(canvas.transform);
         var game = BuildGameUI(canvas.transform);
+        OnClick(menu.settingsButton, () => game.settingsPanel.Open());
 
         var photo = CanvasRoot("ScreenshotCanvas", false);
         var shutter = Picture("Shutter", photo.transform);
         var watermark = Widget<SlideableWidget>("Watermark", photo.transform, "ARCade Plane", true);
         Add<ScreenshotManager>(Go("ScreenshotManager"), s => { s.canvas = photo; s.shutter = shutter; s.renderersRoot = new[] { canvas.transform }; s.logos = new[] { watermark }; });
 
-        Add<DebugCanvas>(Go("DebugCanvas"), d => d.searchElements = new[] { menu.transform, gameplay.transform, game.transform });
+        var debug = Add<DebugCanvas>(Go("DebugCanvas"), d => d.searchElements = new[] { menu.transform, gameplay.transform, game.transform });
+        OnClick(Label("HideElementsButton", debug.transform, "DEBUG"), debug.OnHideElementsButtonClicked);
         EventSystemObject();
     }
 
@@ -291,6 +298,7 @@ public static class Scenes
         TimeManager.timeScale = 1f;
         TrafficManager.activeVehicles = 0;
         ScreenshotManager.isTakingScreenshot = false;
+        Buttons.Clear();
         ARAnchorManager.SetScaleFactor(1f);
     }
 
@@ -517,17 +525,20 @@ public static class Scenes
         var root = Ui("MenuUI", canvas).transform;
         var logo = Widget<SlideableWidget>("Logo", root, "ARCade Plane");
         Widget<CityPopulationWidget>("CityPopulation", logo.transform, "0", true, w => w.valueText = w.GetComponent<Text>());
-        Widget<CityButton>("CityButton", logo.transform, "CITY", true, w => w.marker = Ui("CityMarker", w.transform, false));
+        var city = Widget<CityButton>("CityButton", logo.transform, "CITY", true, w => w.marker = Ui("CityMarker", w.transform, false));
         var chooser = Ui("GameModeChooserWindow", root, false);
-        Label("ARModeButton", chooser.transform, "AR");
-        Label("LocalModeButton", chooser.transform, "LOCAL");
+        var arMode = Label("ARModeButton", chooser.transform, "AR");
+        var localMode = Label("LocalModeButton", chooser.transform, "LOCAL");
         var noCamera = Ui("NoCameraPermissionPanel", root, false);
         Label(noCamera, "Allow camera access in Settings to play in AR");
-        Add<NoCameraPermissionPanel>(noCamera);
+        OnClick(Label("NoCameraSettingsButton", noCamera.transform, "SETTINGS"), Add<NoCameraPermissionPanel>(noCamera).OnSettingsButtonClicked);
         Add<DisableIfHasCameraPermission>(noCamera);
 
         return Add<MenuUI>(root.gameObject, m =>
         {
+            OnClick(city, m.OnCityButtonClicked);
+            OnClick(arMode, m.OnStartARGameModeClicked);
+            OnClick(localMode, m.OnStartLocalGameModeClicked);
             m.totalStarsWidget = Widget<TotalStarsWidget>("TotalStars", root, "0", false, w => w.valueText = w.GetComponent<Text>());
             m.settingsButton = Widget<SlideableWidget>("SettingsButton", root, "SETTINGS");
             m.playButton = Widget<SlideableWidget>("PlayButton", root, "PLAY");
@@ -537,6 +548,9 @@ public static class Scenes
             m.gameModeChooser = Add<GameModeChooserWindow>(chooser);
             m.cameraTranslationCurve = Curve();
             m.planeShop = BuildPlaneShop(root);
+            OnClick(m.totalStarsWidget, m.totalStarsWidget.OnButtonClicked);
+            OnClick(m.playButton, m.OnPlayButtonClicked);
+            OnClick(m.shopButton, m.OnShopButtonClicked);
         });
     }
 
@@ -544,8 +558,8 @@ public static class Scenes
     {
         var root = Ui("PlaneShop", parent, false).transform;
         var indicator = Label("SelectionIndicator", root, "");
-        Label("PrevPlaneButton", root, "<");
-        Label("NextPlaneButton", root, ">");
+        var prev = Label("PrevPlaneButton", root, "<");
+        var next = Label("NextPlaneButton", root, ">");
         var statistics = Ui("PlaneStatistics", root).transform;
         var planeName = Label("PlaneName", statistics, "");
         var dots = new Image[5];
@@ -556,6 +570,8 @@ public static class Scenes
         return Add<PlaneShop>(root.gameObject, s =>
         {
             s.selectionIndicatorText = indicator;
+            OnClick(prev, s.OnSelectPrevPlaneButtonClicked);
+            OnClick(next, s.OnSelectNextPlaneButtonClicked);
             s.planeStatistics = Add<PlaneStatisticsWidget>(statistics.gameObject, w => { w.planeNameText = planeName; w.dots = dots; });
             s.returnButton = Widget<SlideableWidget>("ShopReturnButton", root, "BACK");
             s.planeLockedMaterial = Paint("plane-locked");
@@ -566,8 +582,10 @@ public static class Scenes
                 Label("BuyLabel", b.stateLockedObject.transform, "BUY");
                 b.costText = Label("PlaneCost", b.stateLockedObject.transform, "");
                 b.stateUnlockedObject = Ui("OwnedState", b.transform, false);
-                Label("PlayPlaneButton", b.stateUnlockedObject.transform, "PLAY");
+                OnClick(Label("PlayPlaneButton", b.stateUnlockedObject.transform, "PLAY"), s.OnPlayButtonClicked);
             });
+            OnClick(s.buyButton, s.OnBuyButtonClicked);
+            OnClick(s.returnButton, s.OnReturnButtonClicked);
         });
     }
 
@@ -593,6 +611,7 @@ public static class Scenes
         var minigameBar = Widget<ProgressBar>("MinigameBar", t, null, false, p => p.fill = Fill("MinigameFill", p.transform, 500f, 40f));
         var income = Widget<NewIncomeWidget>("IncomeTimer", t, null, false, w =>
         {
+            OnClick(w, w.OnButtonClicked);
             w.text = Label("IncomePopulation", w.transform, "0");
             w.fill = Picture("IncomeFill", w.transform);
             w.overlayObjects = new MonoBehaviour[] { Picture("IncomeReadyGlow", w.transform) };
@@ -612,6 +631,9 @@ public static class Scenes
             s.buildingCounts = Label("Buildings", s.cityStatistics.transform, "0");
             s.populationCount = Label("Population", s.cityStatistics.transform, "0");
             s.carsCount = Label("Cars", s.cityStatistics.transform, "0");
+            OnClick(s.returnButton, s.OnReturnButtonClicked);
+            OnClick(s.playButton, s.OnPlayButtonClicked);
+            OnClick(s.screenshotButton, s.OnScreenshotButtonClicked);
         });
 
         var revive = Ui("RevivePanel", t, false).transform;
@@ -621,12 +643,13 @@ public static class Scenes
             r.starsCostText = Label("ReviveCost", revive, "0");
             r.progressBar = Widget<ProgressBar>("ReviveTimer", revive, null, true, p => p.fill = Fill("ReviveTimerFill", p.transform, 500f, 30f));
             r.buttonsDefault = Widget<SlideableWidget>("ReviveButtons", revive, null, true);
-            Label("ContinueForStarsButton", r.buttonsDefault.transform, "CONTINUE");
-            Label("ContinueForVideoButton", r.buttonsDefault.transform, "WATCH VIDEO");
-            Label("NoThanksButton", r.buttonsDefault.transform, "NO, THANKS");
+            OnClick(Label("ContinueForStarsButton", r.buttonsDefault.transform, "CONTINUE"), r.OnContinueForStarsButtonClicked);
+            OnClick(Label("ContinueForVideoButton", r.buttonsDefault.transform, "WATCH VIDEO"), r.OnContinueForVideoButtonClicked);
+            OnClick(Label("NoThanksButton", r.buttonsDefault.transform, "NO, THANKS"), r.OnNoButtonClicked);
             r.buttonsUnlimited = Widget<SlideableWidget>("ReviveButtonsUnlimited", revive);
-            Label("ContinueButton", r.buttonsUnlimited.transform, "CONTINUE");
+            OnClick(Label("ContinueButton", r.buttonsUnlimited.transform, "CONTINUE"), r.OnYesButtonClicked);
             r.unlimitedContinuesButton = Label("UnlimitedContinuesButton", revive, "UNLIMITED CONTINUES").gameObject;
+            OnClick(r.unlimitedContinuesButton.transform, r.OnUnlimitedContinuesButtonClicked);
             r.unlimitedRevives = Add<PurchaseableItem>(Ui("UnlimitedRevives", revive), p => { p.starsCost = 0; p.shopID = "unlimited_revives"; });
         });
 
@@ -638,15 +661,16 @@ public static class Scenes
             o.currentStarsText = Label("GameOverStars", over, "");
             o.totalStarsText = Label("GameOverTotalStars", over, "");
         });
-        Label("RestartButton", over, "RESTART");
-        Label("HomeButton", over, "HOME");
-        Label("GameOverCityButton", over, "CITY");
+        OnClick(Label("RestartButton", over, "RESTART"), gameOver.OnRestartButtonClicked);
+        OnClick(Label("HomeButton", over, "HOME"), gameOver.OnHomeButtonClicked);
+        OnClick(Label("GameOverCityButton", over, "CITY"), gameOver.OnCityButtonClicked);
 
         var pause = Ui("PausePanel", t, false).transform;
         var pausePanel = Add<PausePanel>(pause.gameObject, p => p.shade = Picture("Shade", pause));
         Label("PausedTitle", pause, "PAUSED");
-        Label("ResumeButton", pause, "RESUME");
-        Label("PauseHomeButton", pause, "HOME");
+        OnClick(Label("ResumeButton", pause, "RESUME"), pausePanel.OnReturnButtonClicked);
+        OnClick(Label("PauseHomeButton", pause, "HOME"), pausePanel.OnHomeButtonClicked);
+        OnClick(pauseButton, () => pause.gameObject.SetActive(true));
 
         var navigation = Ui("TutorialPlaneNavigation", t, false);
         Label("TutorialNavigationText", navigation.transform, "TAP AND HOLD TO DIVE, RELEASE TO CLIMB");
@@ -694,8 +718,15 @@ public static class Scenes
                 s.musicButtonX = Label(Ui("MusicOffMark", Label("MusicButton", panel, "MUSIC").transform, false), "X").gameObject;
                 s.levelSelectorWidget = Ui("LevelSelector", panel);
                 s.selectedLevelText = Label("SelectedLevel", s.levelSelectorWidget.transform, "LvL 1");
+                OnClick(s.restorePurchasesButton.transform, s.OnRestorePurchasesButtonClicked);
+                OnClick(s.sfxButtonX.transform.parent, s.OnSFXButtonClicked);
+                OnClick(s.musicButtonX.transform.parent, s.OnMusicButtonClicked);
+                OnClick(Label("PrevLevelButton", s.levelSelectorWidget.transform, "<"), s.OnSelectPreviousLevelButtonClicked);
+                OnClick(Label("NextLevelButton", s.levelSelectorWidget.transform, ">"), s.OnSelectNextLeveButtonClicked);
+                OnClick(Label("SettingsReturnButton", panel, "BACK"), s.OnReturnButtonClicked);
             });
             g.noAdsButton = Widget<NoAdsButton>("NoAdsButton", root.transform, "NO ADS", false, n => n.beaviours = new MonoBehaviour[] { Picture("NoAdsHighlight", n.transform) });
+            OnClick(g.noAdsButton, g.noAdsButton.OnButtonClicked);
         });
     }
 

@@ -128,10 +128,10 @@ public class ARTests
         var shown = Game.Printed("screen");
         Assert.Contains("PlayButton: PLAY", shown);
 
-        Assert.Empty(Game.Printed("click DebugCanvas.OnHideElementsButtonClicked", "screen"));
+        Assert.Equal(new[] { "HideElementsButton: DEBUG" }, Game.Printed("tap HideElementsButton", "screen"));
         Assert.False(MenuUI.self.playButton.GetComponent<UnityEngine.UI.Text>().enabled);
         Assert.False(GameplayUI.self.fuelBar.fill.GetComponent<UnityEngine.UI.Image>().enabled);
-        Assert.Equal(shown, Game.Printed("click DebugCanvas.OnHideElementsButtonClicked", "screen"));
+        Assert.Equal(shown, Game.Printed("tap HideElementsButton", "screen"));
     }
 
     [Fact]

@@ -134,7 +134,7 @@ public class MenuJobsTests
         Assert.Equal("plane_default", PrefsManager.selectedPlane);
 
         Game.Play();
-        var printed = Game.Printed("open PausePanel", "click GameManager.ResetGame", "wait 2", "screen");
+        var printed = Game.Printed("tap PauseButton", "click GameManager.ResetGame", "wait 2", "screen");
         Has(printed, "♪ menu-music", "PlayButton: PLAY");
         Assert.False(Game.Shown(GameplayUI.self.pausePanel) || Game.Shown(GameplayUI.self.currentLevelAnim) || Game.Manager.player.gameObject.activeSelf);
     }

@@ -18,5 +18,7 @@ public class MenuTests
         Assert.Contains("CityPopulation: " + GameManager.GetTotalCityPopulation(), screen);
         Assert.Contains(Game.Output, l => l == "♪ menu-music");
         Assert.False(Game.Shown(GameplayUI.self.currentLevelAnim));
+
+        Assert.Contains("CurrentLevel: LvL 1", Game.Printed("tap PlayButton", "wait 2", "screen"));
     }
 }

@@ -182,7 +182,7 @@ public class PlayTests
         Assert.False(Game.Shown(UI.pausePanel));
         Game.Play();
 
-        Game.Do("open PausePanel");
+        Game.Do("tap PauseButton");
         Assert.Equal(0f, TimeManager.timeScale);
         Vector3 place = M.player.plane.model.transform.position;
         float fuel = Fuel;
