@@ -17,10 +17,12 @@ public class RulesTests
         {
             var level = generator.Generate(count);
             float tallest = level.obstacles.Max(o => o.transform.position.y + o.transform.lossyScale.y * generator.scalePerUnit);
+            var top = level.obstacles.OrderBy(o => o.transform.localScale.y).Last().transform.position;
 
             Assert.Equal(count, level.obstacles.Count);
             Assert.Equal(count, level.collectableSpawnPoints.Count);
             Assert.True(level.startPosition.y > tallest, $"start {level.startPosition.y} not above {tallest}");
+            Assert.Equal(new Vector2(top.x, top.z), new Vector2(level.startPosition.x, level.startPosition.z));   // on the tallest
             Assert.All(level.collectableSpawnPoints, p => Assert.True(p.y < level.startPosition.y));
             generator.ClearAll();
         }

@@ -127,10 +127,12 @@ public class CircularLevelGenerator : LevelGenerator
             collectableSpawnPoints[i] = RotatePointAroundPivot(pos, Vector3.zero, new Vector3(0.0f, lightsRotation, 0.0f));
         }
 
+        float tallestScale = 0.0f;
         foreach(var o in spawnedObjects)
         {
-            if (o.transform.localScale.y > spawnPointCandidate.y)
+            if (o.transform.localScale.y > tallestScale)
             {
+                tallestScale = o.transform.localScale.y;
                 spawnPointCandidate = o.transform.position;
                 spawnPointCandidate.y += o.transform.lossyScale.y * scalePerUnit;
             }
