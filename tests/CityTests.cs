@@ -118,7 +118,7 @@ public class CityTests
 
         var shot = Game.Printed("click ShowcasePanel.OnScreenshotButtonClicked", "wait 0.1");
         Assert.True(ScreenshotManager.isTakingScreenshot && !stars.enabled && !back.enabled);
-        shot.AddRange(Game.Printed("wait 1"));
+        shot.AddRange(Game.Printed("click ShowcasePanel.OnScreenshotButtonClicked", "wait 1"));   // pressed again while the first is under way
 
         string saved = shot.SelectMany(l => l.Split('\n')).Last(l => l.StartsWith("Screenshot finished saving to ")).Substring(30);
         Assert.Equal(Path.Combine(Application.persistentDataPath, "ARCade Plane"), Path.GetDirectoryName(saved));

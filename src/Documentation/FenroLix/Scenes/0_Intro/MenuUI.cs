@@ -163,6 +163,8 @@ public class ScreenshotManager : Singleton<ScreenshotManager>
 
     public static void TakeScreenshot()
     {
+        if (isTakingScreenshot)
+            Singleton<ScreenshotManager>.self.EnableRenderers();
         Singleton<ScreenshotManager>.self.StopAllCoroutines();
         Singleton<ScreenshotManager>.self.photoSaved = false;
         Singleton<ScreenshotManager>.self.StartCoroutine(Singleton<ScreenshotManager>.self.ScreenshotCoordinator());
