@@ -137,7 +137,7 @@ public class PlaneController : MonoBehaviour
 
 	public void SetRadius (float radius)
 	{
-		plane.transform.localPosition = transform.right * radius;
+		plane.transform.localPosition = Vector3.right * radius;
 		currentRadius = radius;
 	}
 
