@@ -19,9 +19,3 @@ public class SpawnOrder : MonoBehaviour{
     }
 
 }
-
-
-public class SpawnPoint : MonoBehaviour{
-	public int x;
-	public int z;
-}
