@@ -275,7 +275,7 @@ public static class Scenes
         menu.planeShop.populationPopupAnchor = shopPopupAnchor;
         var gameplay = BuildGameplayUI(canvas.transform);
         var game = BuildGameUI(canvas.transform);
-        OnClick(menu.settingsButton, () => game.settingsPanel.Open());
+        OnClick(menu.settingsButton, menu.OnSettingsButtonClicked);
 
         var photo = CanvasRoot("ScreenshotCanvas", false);
         var shutter = Picture("Shutter", photo.transform);

@@ -10,7 +10,7 @@ public class MenuJobsTests
 {
     const string Shop = "click MenuUI.OnShopButtonClicked", Next = "click PlaneShop.OnSelectNextPlaneButtonClicked";
     const string Prev = "click PlaneShop.OnSelectPrevPlaneButtonClicked", Buy = "click PlaneShop.OnBuyButtonClicked";
-    const string Settings = "click SettingsPanel.Open", Sfx = "click SettingsPanel.OnSFXButtonClicked", Music = "click SettingsPanel.OnMusicButtonClicked";
+    const string Settings = "tap SettingsButton", Sfx = "click SettingsPanel.OnSFXButtonClicked", Music = "click SettingsPanel.OnMusicButtonClicked";
     const string Up = "click SettingsPanel.OnSelectNextLeveButtonClicked", Down = "click SettingsPanel.OnSelectPreviousLevelButtonClicked";
 
     static SoundManager Sound => Singleton<SoundManager>.self;
@@ -122,16 +122,16 @@ public class MenuJobsTests
     }
 
     [Fact]
-    public void MenuSettingsButtonResetsProgressAndResetGameReturnsToTheMenu()
+    public void MenuSettingsButtonOpensSettingsKeepingProgressAndResetGameReturnsToTheMenu()
     {
         Game.Start();
         PrefsManager.totalStars = 500;
         PrefsManager.UnlockItem("plane_heli");
         PrefsManager.selectedPlane = "plane_heli";
 
-        Assert.Contains("TotalStars: 0", Game.Printed("click MenuUI.OnSettingsButtonClicked", "wait 1", "screen"));
-        Assert.True(PrefsManager.ItemUnlocked("plane_default") && !PrefsManager.ItemUnlocked("plane_heli"));
-        Assert.Equal("plane_default", PrefsManager.selectedPlane);
+        Has(Game.Printed("tap SettingsButton", "wait 1", "screen"), "SettingsTitle: SETTINGS", "TotalStars: 500");
+        Assert.True(PrefsManager.ItemUnlocked("plane_heli") && PrefsManager.selectedPlane == "plane_heli");
+        Game.Do("tap SettingsReturnButton");
 
         Game.Play();
         var printed = Game.Printed("tap PauseButton", "click GameManager.ResetGame", "wait 2", "screen");

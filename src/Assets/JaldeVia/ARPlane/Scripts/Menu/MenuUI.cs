@@ -131,8 +131,7 @@ public class MenuUI : Singleton<MenuUI>
 
 	public void OnSettingsButtonClicked()
 	{
-		PlayerPrefs.DeleteAll();
-		Singleton<GameManager>.self.InitializeBasicStats();
+		GameUI.self.settingsPanel.Open();
 	}
 
 	public void HideMainScreenWidgets(bool hidePopulationWidget)
