@@ -17,7 +17,7 @@ public class RulesTests
         {
             var level = generator.Generate(count);
             float tallest = level.obstacles.Max(o => o.transform.position.y + o.transform.lossyScale.y * generator.scalePerUnit);
-            var top = level.obstacles.OrderBy(o => o.transform.localScale.y).Last().transform.position;
+            var top = level.obstacles.MaxBy(o => o.transform.localScale.y).transform.position;
 
             Assert.Equal(count, level.obstacles.Count);
             Assert.Equal(count, level.collectableSpawnPoints.Count);
