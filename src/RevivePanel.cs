@@ -85,7 +85,7 @@ public class RevivePanel : MonoBehaviour
 
 	public void OnContinueForStarsButtonClicked ()
 	{
-		if (ShopManager.SpendStars ((int)GameManager.self.reviveCost)) {
+		if (ShopManager.SpendStars (GameManager.self.reviveCost)) {
 			GameManager.self.RevivePlayer ();
 			this.gameObject.SetActive (false);
 		} else {

@@ -83,7 +83,7 @@ public class GameManager : Singleton<GameManager>
         city.onCellSpawned += OnCityCellSpawned;
         city.onCellUpgraded += OnCityCellUpgraded;
         city.transform.localScale = Vector3.one * ARAnchorManager.referenceScaleFactor;
-        city.Init (((int) levelNumber) - 1, spawnCoins);
+        city.Init (levelNumber - 1, spawnCoins);
     }
 
     protected void initStartScene (int level, bool alreadyPlayed)
@@ -136,11 +136,11 @@ public class GameManager : Singleton<GameManager>
     {
         if (level <= 30)
         {
-            return -(Mathf.Log10 ((float) level) * 21.0f + 50);
+            return -(Mathf.Log10 (level) * 21.0f + 50);
         }
         else
         {
-            return -(Mathf.Log10 ((float) level) * 10.0f + 55);
+            return -(Mathf.Log10 (level) * 10.0f + 55);
         }
     }
 
@@ -148,11 +148,11 @@ public class GameManager : Singleton<GameManager>
     {
         if (level <= 30)
         {
-            return -(Mathf.Log10 ((float) level) * 21.0f + 50);
+            return -(Mathf.Log10 (level) * 21.0f + 50);
         }
         else
         {
-            return -(Mathf.Log10 ((float) level) * 10.0f + 55);
+            return -(Mathf.Log10 (level) * 10.0f + 55);
         }
     }
 
@@ -213,21 +213,21 @@ public class GameManager : Singleton<GameManager>
 
     public int SelectNextLevelNumber ()
     {
-        int newLevelNumber = Mathf.Clamp (((int) levelNumber) + 1, 1, PrefsManager.topLevelReached);
+        int newLevelNumber = Mathf.Clamp (levelNumber + 1, 1, PrefsManager.topLevelReached);
         SelectLevelNumber (newLevelNumber);
         return newLevelNumber;
     }
 
     public int SelectPreviousLevelNumber ()
     {
-        int newLevelNumber = Mathf.Clamp (((int) levelNumber) - 1, 1, PrefsManager.topLevelReached);
+        int newLevelNumber = Mathf.Clamp (levelNumber - 1, 1, PrefsManager.topLevelReached);
         SelectLevelNumber (newLevelNumber);
         return newLevelNumber;
     }
 
     public int GetCurrentLevelNumber ()
     {
-        return (int)levelNumber;
+        return levelNumber;
     }
 
     private void OnEnable ()
@@ -305,7 +305,7 @@ public class GameManager : Singleton<GameManager>
     {
         int stars = GetCollectablesCount (level);
         int maxStarsPerWave = GetObstaclesCount (level);
-        int waves = Mathf.CeilToInt ((float) stars / (float) maxStarsPerWave);
+        int waves = Mathf.CeilToInt ((float) stars / maxStarsPerWave);
         int[] starsInWaves = SplitIntoEvenWaves (stars, waves);
 
         collectableWaves.Clear ();
@@ -361,7 +361,7 @@ public class GameManager : Singleton<GameManager>
 
         if (showRevive ())
         {
-            GameplayUI.self.OpenRevivePanel ((int) reviveCost, reviveWaitTime, false);
+            GameplayUI.self.OpenRevivePanel (reviveCost, reviveWaitTime, false);
             canRevive = false;
         }
         else
@@ -387,9 +387,9 @@ public class GameManager : Singleton<GameManager>
         };
 
         data.totalStarsCollected = PrefsManager.totalStars;
-        data.currentStarsCollected = (int) starsCollected;
-        data.currentStarsMax = (int) starsRequired;
-        data.currentLevel = (int) levelNumber;
+        data.currentStarsCollected = starsCollected;
+        data.currentStarsMax = starsRequired;
+        data.currentLevel = levelNumber;
         GameplayUI.self.OpenGameOverPanel (data);
     }
 
@@ -485,7 +485,7 @@ public class GameManager : Singleton<GameManager>
 
     private float GetTimeToCollectCoins ()
     {
-        return ((float) timeToCollectCoins) * Mathf.Pow (levelNumber, 0.3f);
+        return timeToCollectCoins * Mathf.Pow (levelNumber, 0.3f);
     }
 
     ObscuredInt starsCollectedMiniGame = 0;
@@ -1136,7 +1136,7 @@ public class GameManager : Singleton<GameManager>
 
         SoundManager.PlayMenuMusic ();
 
-        initStartScene ((int) levelNumber, true);
+        initStartScene (levelNumber, true);
 
         MenuUI.self.SetCurrentlySelectedPlanePreview ();
         MenuUI.self.ShowMainScreenWidgets ();

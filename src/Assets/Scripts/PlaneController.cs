@@ -280,7 +280,7 @@ public class PlaneController : MonoBehaviour
 			return;
 		destroyed = true;
 		this.gameObject.SetActive (false);
-		var explosion = Instantiate (plane.explosionEffect) as GameObject;
+		var explosion = Instantiate (plane.explosionEffect);
 		explosion.transform.position = collision.contacts [0].point;
 		explosion.transform.localScale = Vector3.one * ARAnchorManager.referenceScaleFactor;
 

@@ -142,7 +142,7 @@ public class City : MonoBehaviour
 
         if(cell == null){ //install a new cell
 
-            cell = ((GameObject)Instantiate(cellPrefab.gameObject)).GetComponent<CityCell>();
+            cell = Instantiate(cellPrefab.gameObject).GetComponent<CityCell>();
             r.add(cell);
             cells.Add(cell);
             cell.transform.parent = r.transform;
@@ -244,14 +244,14 @@ public class City : MonoBehaviour
     }
 
     protected Building getNextBuilding(){
-        GameObject pref = ((GameObject)buildingsPrefabs[buildingIndex].gameObject);
+        GameObject pref = buildingsPrefabs[buildingIndex].gameObject;
         buildingIndex = (buildingIndex+1) % buildingsPrefabs.Length;
 
         return createBuilding(pref);
     }
 
     protected Building createBuilding(GameObject pref){
-        GameObject go = (GameObject)Instantiate(pref);
+        GameObject go = Instantiate(pref);
         return go.GetComponent<Building>();
     }
 

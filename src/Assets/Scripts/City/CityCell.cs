@@ -66,7 +66,7 @@ public class CityCell : MonoBehaviour
 	public void spawnCoin(GameObject[] coinPrefabs){
 		Vector3 hintPosition = GetHintPosition();
 		
-		coin = ((GameObject)Instantiate(innerBuildings.Count == 1 ? coinPrefabs[0] : coinPrefabs[1]));
+		coin = Instantiate(innerBuildings.Count == 1 ? coinPrefabs[0] : coinPrefabs[1]);
 		coin.transform.position = hintPosition;
 		coin.transform.parent = transform;
 		coin.transform.localScale *= scaleMultiplier;
@@ -143,7 +143,7 @@ public class CityCell : MonoBehaviour
 
 		Quaternion rotation = Quaternion.Euler(0, horizontal? 0 : 90, 0);
 
-		GameObject obj = (GameObject)Instantiate(edgePrefab, position, rotation);
+		GameObject obj = Instantiate(edgePrefab, position, rotation);
 		obj.transform.parent = transform;
 		obj.transform.localScale *= scaleMultiplier;
 
@@ -158,7 +158,7 @@ public class CityCell : MonoBehaviour
 
 	protected CityVert createVert(Vector2 pos){
 
-		GameObject obj = (GameObject)Instantiate(vertPrefab);
+		GameObject obj = Instantiate(vertPrefab);
 		obj.transform.parent = this.transform;
 		obj.transform.localScale *= scaleMultiplier;
 		obj.transform.localPosition = new Vector3(cellSize/2 * pos.x, 0, cellSize / 2 * pos.y);

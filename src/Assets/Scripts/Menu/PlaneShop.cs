@@ -150,7 +150,7 @@ public class PlaneShop : MonoBehaviour
 			SoundManager.PlaySoundRandomVariation("CoinWaveFinished");
 			SelectPlaneWithIndex(selectedPlaneIndex);
 
-			GameplayUI.CreateCityPopulationPopupAtPosition(populationPopupAnchor.position, (int)Singleton<GameManager>.self.populationForUnlockedPlane, Singleton<MenuUI>.self.mainCamera);
+			GameplayUI.CreateCityPopulationPopupAtPosition(populationPopupAnchor.position, Singleton<GameManager>.self.populationForUnlockedPlane, Singleton<MenuUI>.self.mainCamera);
 			GameManager.UpdateCityPopulation(GameManager.GetTotalCityPopulation());
 
 			if(OnPlanePurchased != null)
