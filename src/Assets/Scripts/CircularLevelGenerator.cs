@@ -45,9 +45,7 @@ public class CircularLevelGenerator : LevelGenerator
 
 	Vector3 GetPointOnCircle(float radius, float angularPosition, float y = 0)
 	{		
-		Vector3 result = new Vector3(radius * Mathf.Cos(angularPosition), y, radius * Mathf.Sin(angularPosition));
-
-		return result;
+		return new Vector3(radius * Mathf.Cos(angularPosition), y, radius * Mathf.Sin(angularPosition));
 	}
 
     Vector3 NormalizedPosToCirclePos(float radius, float normalizedPosition, float height)
@@ -111,7 +109,6 @@ public class CircularLevelGenerator : LevelGenerator
             var normalizedPosition = GetRandomWithinOffest(pos, m_starPositionVariation * transitionLength);
             var determinedHeight = GetRandomWithinOffest(baseHeight, height * m_starHeightVariation);
             var position = NormalizedPosToCirclePos(m_radius, normalizedPosition, determinedHeight);
-            var groundPosition = new Vector2(position.x, position.z);
 
             collectableSpawnPoints.Add(position);
         }

@@ -774,8 +774,6 @@ public class GameManager : Singleton<GameManager>
             }
         }
 
-        int hiddenTrees = 0;
-
         foreach (ObstacleMountain tree in trees)
         {
             if (cityOccludedTrees.Contains (tree) || !tree.gameObject.activeInHierarchy)
@@ -790,7 +788,6 @@ public class GameManager : Singleton<GameManager>
             if (Vector3.Distance (pos1, pos2) < treeHideCityBuildingDistance * ARAnchorManager.referenceScaleFactor)
             {
                 tree.Hide ();
-                hiddenTrees++;
                 cityOccludedTrees.Add (tree);
             }
         }

@@ -41,7 +41,7 @@ public class ObjectPlacer : MonoBehaviour
 			Vector3 screenCoords = Input.mousePosition;
 
 			var distance = 1000.0f;
-			RaycastHit hit = new RaycastHit();
+			RaycastHit hit;
  
 			Ray ray = Camera.main.ScreenPointToRay(screenCoords);
 		
@@ -63,7 +63,7 @@ public class ObjectPlacer : MonoBehaviour
 			}
 			else
 			{
-				ARHitTestResult result = new ARHitTestResult();
+				ARHitTestResult result;
 				if(ARHelper.GetWorldHitResult(screenCoords, out result))
 				{			
 					BRARIVEL.Console.WriteLine("GetWorldHitResult: " + result.anchorIdentifier);

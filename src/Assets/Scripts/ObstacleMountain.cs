@@ -15,7 +15,6 @@ public class ObstacleMountain : Obstacle
     IEnumerator MoveUp()
     {
         float time = 0;
-        Vector3 startPos = model.localPosition;
 
         while (time < animationDuration)
         {

@@ -188,14 +188,14 @@ public class PlaneController : MonoBehaviour
 		var rotateRoll = Quaternion.Euler (0, 0, -180f * horizontalMultiplier * (motion.angularSpeed / 360f));
 		plane.model.transform.localRotation = Quaternion.RotateTowards (plane.model.transform.localRotation, rotateRoll, TimeManager.deltaTime * 90);
 
-		Vector3 worldPos = plane.transform.transform.position;
+		Vector3 worldPos = plane.transform.position;
 		var circleCircumference = 2.0f * Mathf.PI * currentRadius * transform.localScale.y;
 		var currentVerticalMotionSpeed = circleCircumference * motion.horizontalToVerticalMultiplier;
 		worldPos.y -= currentVerticalMotionSpeed * TimeManager.deltaTime * verticalMultiplier;
 
 		SoundManager.SetEnginePitch (Mathf.Lerp (1.0f, 2.0f, verticalMultiplier));
 
-		plane.transform.transform.position = worldPos;
+		plane.transform.position = worldPos;
 	}
 
 	Coroutine transitionRoutine;
@@ -207,7 +207,6 @@ public class PlaneController : MonoBehaviour
 		foreach (var col in colliders)
 			col.enabled = false;
 
-		var duration = 1.0f;
 		var oldEqSpeed = motion.verticalRotationEqualizerSpeed;
 
 		motion.verticalRotationEqualizerSpeed = 180;
@@ -227,7 +226,6 @@ public class PlaneController : MonoBehaviour
 		foreach (var col in colliders)
 			col.enabled = false;
 
-		var duration = 1.0f;
 		var oldEqSpeed = motion.verticalRotationEqualizerSpeed;
 
 		motion.verticalRotationEqualizerSpeed = 180;

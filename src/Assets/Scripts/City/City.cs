@@ -184,13 +184,6 @@ public class City : MonoBehaviour
                 }
             }
 
-            int c = 0;
-            for(int i=0; i < vs.Length; i++){
-                if(vs[i] != null){
-                    c++;
-                }
-            }
-
             vertices.AddRange(cell.init(x, z, vs, getNextBuilding(), transform.localScale.x));
             
             if(onCellSpawned != null){

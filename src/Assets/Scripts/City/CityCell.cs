@@ -84,11 +84,9 @@ public class CityCell : MonoBehaviour
 
 	public Vector3 GetHintPosition()
 	{
-		Vector3 hintPosition = transform.position + innerBuildings.Count * buildYScale 
+		return transform.position + innerBuildings.Count * buildYScale 
 								* scaleMultiplier * innerBuildings[innerBuildings.Count-1].nextBuildingPos.localPosition.y  * Vector3.up
 								+ Vector3.up * coinDist * scaleMultiplier;
-
-		return hintPosition;
 	}
 
 	protected void connectVerts(){
@@ -171,8 +169,7 @@ public class CityCell : MonoBehaviour
 		xInd = x;
 		zInd = z;
 
-		Vector3 loc = calculateCellPosition(xInd, zInd);
-		transform.localPosition = loc;
+		transform.localPosition = calculateCellPosition(xInd, zInd);
 	}
 
 	public CityVert getVert(VertPos pos){
@@ -180,8 +177,7 @@ public class CityCell : MonoBehaviour
 	}
 
 	protected Vector3 calculateCellPosition(int x, int z){
-		Vector3 pos = new Vector3(x * cellSize*scaleMultiplier, 0, z * cellSize*scaleMultiplier);
-		return pos;
+		return new Vector3(x * cellSize*scaleMultiplier, 0, z * cellSize*scaleMultiplier);
 	}
 
 	public Building getPrevBuilding(){

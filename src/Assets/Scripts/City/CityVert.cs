@@ -9,9 +9,7 @@ public class CityVert : MonoBehaviour
 	}
 
 	public void setNeigbour(Direction dir, CityVert vert){
-		int d = (int)dir; 
-
-		neighbours[d] = vert;
+		neighbours[(int)dir] = vert;
 	}
 
 	public bool hasNeighbour(Direction dir){
