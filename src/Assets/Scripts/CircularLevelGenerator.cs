@@ -83,8 +83,8 @@ public class CircularLevelGenerator : LevelGenerator
 
 			var scale = new Vector3(1,GetRandomWithinOffest(m_height, heightVariation),1) * ARAnchorManager.referenceScaleFactor;
 			liftedObject.transform.localScale = scale;
-            var maintObject = (ObstacleMountain)liftedObject;
-            maintObject.downPosition = new Vector3(0, -scale.y * 0.1f, 0);
+            var mountain = (ObstacleMountain)liftedObject;
+            mountain.downPosition = new Vector3(0, -scale.y * 0.1f, 0);
             
             liftedObject.transform.rotation = Quaternion.Euler(0.0f, Random.Range(0.0f, 360.0f), 0.0f);
 

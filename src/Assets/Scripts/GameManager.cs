@@ -1175,14 +1175,14 @@ public class GameManager : Singleton<GameManager>
     public static BRARIVEL.Plane GetSelectedPlane ()
     {
         string selectedID = PrefsManager.selectedPlane;
-        BRARIVEL.Plane handler = self.avialablePlanes.Find ((x) => x.shopID == selectedID);
+        BRARIVEL.Plane plane = self.avialablePlanes.Find ((x) => x.shopID == selectedID);
 
-        if (handler == null)
+        if (plane == null)
         {
-            handler = self.avialablePlanes[0];
+            plane = self.avialablePlanes[0];
         }
 
-        return handler;
+        return plane;
     }
 
     public static int GetSelectedPlaneIndex ()

@@ -16,17 +16,17 @@ public class StartScene : MonoBehaviour
 		}
 	}
 
-	public void Init(City currentC, int level)
+	public void Init(City currentCity, int level)
 	{
 		DestroyCities ();
 
-		if (currentC != null) {
-			cities [0] = currentC;
+		if (currentCity != null) {
+			cities [0] = currentCity;
 			cities [0].transform.parent = transform;
 			cities [0].transform.position = cityLocations [0].position;
 			cities [0].transform.rotation = cityLocations [0].rotation;
 
-			cities[1] = Object.Instantiate<City>(currentC);
+			cities[1] = Object.Instantiate<City>(currentCity);
 			cities[1].transform.parent = transform;
 			cities[1].transform.position = cityLocations[1].position;
 			cities[1].transform.rotation = cityLocations[1].rotation;

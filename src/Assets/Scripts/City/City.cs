@@ -149,38 +149,38 @@ public class City : MonoBehaviour
 
             //try to get verts
 
-            CityCell left = r.getCell(x-1);
+            CityCell neighbour = r.getCell(x-1);
 
             CityVert[] vs = new CityVert[4];
 
-            if(left != null){
+            if(neighbour != null){
                 Debug.Log("Fiund prev cell");
-                vs[1] = left.getVert(VertPos.TR);
-                vs[0] = left.getVert(VertPos.BR);
+                vs[1] = neighbour.getVert(VertPos.TR);
+                vs[0] = neighbour.getVert(VertPos.BR);
             }
         
-            left = r.getCell(x+1);
+            neighbour = r.getCell(x+1);
         
-            if(left != null){
-                vs[2] = left.getVert(VertPos.TL);
-                vs[3] = left.getVert(VertPos.BL);
+            if(neighbour != null){
+                vs[2] = neighbour.getVert(VertPos.TL);
+                vs[3] = neighbour.getVert(VertPos.BL);
             }
 
             if(rows.ContainsKey(z+1) == true){
-                left = rows[z+1].getCell(x);
+                neighbour = rows[z+1].getCell(x);
 
-                if(left != null){
-                    vs[1] = left.getVert(VertPos.BL);
-                    vs[2] = left.getVert(VertPos.BR);
+                if(neighbour != null){
+                    vs[1] = neighbour.getVert(VertPos.BL);
+                    vs[2] = neighbour.getVert(VertPos.BR);
                 }
             }
 
             if(rows.ContainsKey(z-1) == true){
-                left = rows[z-1].getCell(x);
+                neighbour = rows[z-1].getCell(x);
 
-                if(left != null){
-                    vs[0] = left.getVert(VertPos.TL);
-                    vs[3] = left.getVert(VertPos.TR);
+                if(neighbour != null){
+                    vs[0] = neighbour.getVert(VertPos.TL);
+                    vs[3] = neighbour.getVert(VertPos.TR);
                 }
             }
 

@@ -11,7 +11,7 @@ public class NoCameraPermissionPanel : MonoBehaviour
 		yield return null;
 	}
 
-	private void Authorizer()
+	private void OpenAppSettings()
 	{
 		try
 		{
@@ -25,7 +25,7 @@ public class NoCameraPermissionPanel : MonoBehaviour
 
 	public void OnSettingsButtonClicked()
 	{
-		Thread t = new Thread(Authorizer);
+		Thread t = new Thread(OpenAppSettings);
 		t.Start();
 	}
 }

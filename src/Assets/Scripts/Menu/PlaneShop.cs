@@ -63,18 +63,18 @@ public class PlaneShop : MonoBehaviour
 			var renderers = plane.GetComponentsInChildren<MeshRenderer>();
 			foreach (var r in renderers)
 			{
-				var sharedMaterials = r.materials;
-				for (int i = 0; i < sharedMaterials.Length; i++)
+				var materials = r.materials;
+				for (int i = 0; i < materials.Length; i++)
 				{
-					Material newMat = Instantiate(sharedMaterials[i]);
+					Material newMat = Instantiate(materials[i]);
 					newMat.color = Color.Lerp(newMat.color, Color.black, 0.85f);
 					newMat.SetFloat("_Glossiness", 0f);
 					newMat.SetFloat("_Metallic", 0f);
 
-					sharedMaterials[i] = newMat;
+					materials[i] = newMat;
 				}
 
-				r.materials = sharedMaterials;
+				r.materials = materials;
 			}
 		}
 	}
