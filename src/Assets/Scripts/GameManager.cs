@@ -427,7 +427,7 @@ public class GameManager : Singleton<GameManager>
             m.DisableKeyword ("CLIP_THREE");
 
             m.SetVector ("_planePos", spawnPosition);
-            m.SetVector ("_planeNorm", Quaternion.Euler (0f, 0f, 0f) * Vector3.up);
+            m.SetVector ("_planeNorm", Quaternion.identity * Vector3.up);
         }
     }
 

@@ -8,7 +8,7 @@ public class LocalModeInitializer : Singleton<LocalModeInitializer>
 
         ARAnchorManager.SetScaleFactor(Singleton<ARAnchorManager>.self.lengthToScaleFactor);
 
-        var initialPosition = new Vector3(0.0f, 0.0f, 0.0f) * Random.Range(2.0f, 5.0f);
+        var initialPosition = Vector3.zero * Random.Range(2.0f, 5.0f);
 
         Singleton<GameManager>.self.InitializeLevelAtPosition(initialPosition, ARAnchorManager.GetAnchorScale(string.Empty));
     }

@@ -15,7 +15,7 @@ public class PlaneStatisticsWidget : MonoBehaviour
 
 			if(value - (i + 1f) < 1f)
 			{
-				img.fillAmount = value - (i + 0f);
+				img.fillAmount = value - i;
 			}
 			else
 			{
