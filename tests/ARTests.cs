@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests;
 
-// Issue 8: AR mode and its camera permission, the AR test scene, the debug canvas, graphics tiers and scene helpers.
+// AR mode and its camera permission, the AR test scene, the debug canvas, graphics tiers and scene helpers.
 public class ARTests
 {
     static GameObject Panel { get { return MenuUI.self.noCameraPermission; } }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests;
 
-// Issue 7: the city showcase, the coin income game, the screenshot, traffic.
+// The city showcase, the coin income game, the screenshot, traffic.
 public class CityTests
 {
     static GameplayUI UI { get { return GameplayUI.self; } }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests;
 
-// Issue 6: the plane shop, settings, purchases, saving and sound, played from the main menu.
+// The plane shop, settings, purchases, saving and sound, played from the main menu.
 public class MenuJobsTests
 {
     const string Shop = "click MenuUI.OnShopButtonClicked", Next = "click PlaneShop.OnSelectNextPlaneButtonClicked";

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests;
 
-// Issue 4: the program starts through the loading scene into the main menu.
+// The program starts through the loading scene into the main menu.
 public class MenuTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests;
 
-// Issue 5: gameplay from the menu: play, fly, collect, level up, crash, revive, game over, pause.
+// Gameplay from the menu: play, fly, collect, level up, crash, revive, game over, pause.
 public class PlayTests
 {
     static GameManager M { get { return Game.Manager; } }
