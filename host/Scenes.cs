@@ -614,7 +614,7 @@ public static class Scenes
             OnClick(w, w.OnButtonClicked);
             w.text = Label("IncomePopulation", w.transform, "0");
             w.fill = Picture("IncomeFill", w.transform);
-            w.overlayObjects = new MonoBehaviour[] { Picture("IncomeReadyGlow", w.transform) };
+            w.overlayObjects = new MonoBehaviour[] { Label("IncomeReadyGlow", w.transform, "READY") };
         });
 
         var popup = Ui("PopulationPopup");
