@@ -120,6 +120,18 @@ public class PlayTests
 
         Collect(Stars()[0]);
         Assert.Single(Object.FindObjectsOfType<Baloon>());
+
+        // the rest of the level, then the next level's first star
+        Collect(Stars()[0]);
+        Collect(Stars()[0]);
+        Game.Do("wait 1.6");
+        while (Stars().Length > 0)
+            Collect(Stars()[0]);
+        Game.Do("wait 3.6");   // the last wave's balloon has flown off
+        Assert.Equal("LvL 11", UI.currentLevelText.text);
+        Assert.Null(Object.FindObjectOfType<Baloon>());
+        Collect(Stars()[0]);
+        Assert.NotNull(Object.FindObjectOfType<Baloon>());
     }
 
     [Fact]

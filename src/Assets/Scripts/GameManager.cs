@@ -935,6 +935,7 @@ public class GameManager : Singleton<GameManager>
                     PrefsManager.totalStars += reward;
                     SocialManager.SubmitScore ("bestLevel", levelNumber);
                     starsCollected = 0;
+                    starsCollectedThisWave = 0;
                     levelNumber++;
                     ChangeFuelStatus (1f);
                     StartCoroutine (NextLevelCoordinator ());
