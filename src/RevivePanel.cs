@@ -35,7 +35,7 @@ public class RevivePanel : MonoBehaviour
 		openCounter++;
 
 		SetStarsCost (starsCost);
-		unlimitedContinuesPopup = true;
+		unlimitedContinuesPopup |= openCounter >= unlimitedButtonShowThreshold;
 		SetUnlimitedContinuesState (unlimitedContinuesPopup);
 
 		StopAllCoroutines ();

@@ -146,6 +146,7 @@ public class PlayTests
         Assert.False(M.player.gameObject.activeSelf);
         Assert.True(Game.Shown(revive));
         Assert.Equal("30", revive.starsCostText.text);
+        Assert.False(revive.unlimitedContinuesButton.activeInHierarchy);
         Assert.Contains(Game.Printed("click RevivePanel.OnContinueForVideoButtonClicked"), l => l.Contains("Rewarded video not ready"));
         Assert.Contains("Store: the store is unavailable", Game.Printed("click RevivePanel.OnContinueForStarsButtonClicked", "wait 11"));
         Assert.Equal(0, PrefsManager.totalStars);
