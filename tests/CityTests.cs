@@ -89,6 +89,11 @@ public class CityTests
         Assert.False(Game.Shown(UI.minigameBar) || Game.Shown(UI.showcasePanel.returnButton));
         Assert.Equal(0, TrafficManager.activeVehicles);
         Assert.Empty(Object.FindObjectsOfType<TrafficVehicle>());
+
+        // the timer filled up meanwhile: back in the menu, its ready glow flashes
+        var glow = UI.incomeTimerWidget.GetComponent<NewIncomeWidget>().overlayObjects[0];
+        Assert.True(Game.Shown(UI.incomeTimerWidget));
+        Assert.Contains(Enumerable.Range(0, 8), _ => { Game.Do("wait 0.25"); return glow.enabled; });
     }
 
     [Fact]

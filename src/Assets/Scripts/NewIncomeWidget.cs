@@ -22,6 +22,8 @@ public class NewIncomeWidget : SlideableWidget
         soundPlayed = false;
         lastValue = Singleton<GameManager>.self.GetTimeUntilNextCityCoinsSpawnNormalized();
         SetObjectsState(false);
+        if (lastValue == 1)
+            flashRoutine = StartCoroutine(Flashing());
     }
 
     void SetObjectsState(bool state)
