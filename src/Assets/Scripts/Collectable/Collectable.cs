@@ -11,6 +11,7 @@ public abstract class Collectable : MonoBehaviour
 
     public void Collect(GameObject collector)
     {
+        collected = true;
         OnCollected(collector);
         if (OnItemCollected != null)
         {
