@@ -26,7 +26,7 @@ public class ShopButton : MarkableWidget
 
     public override void SlideOut(bool fromInPosition = false)
     {
-        base.SlideOut();
+        base.SlideOut(fromInPosition);
 		UpdateMarkerStatus();
     }
 }
