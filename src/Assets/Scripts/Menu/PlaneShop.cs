@@ -66,7 +66,7 @@ public class PlaneShop : MonoBehaviour
 				var materials = r.materials;
 				for (int i = 0; i < materials.Length; i++)
 				{
-					Material newMat = Instantiate(materials[i]);
+					Material newMat = materials[i];
 					newMat.color = Color.Lerp(newMat.color, Color.black, 0.85f);
 					newMat.SetFloat("_Glossiness", 0f);
 					newMat.SetFloat("_Metallic", 0f);
